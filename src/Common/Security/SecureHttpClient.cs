@@ -82,7 +82,7 @@ namespace SmartMonkey.Common.Security
         /// <summary>
         /// Signs using only the URI and method, so the body is not part of the signature.
         /// </summary>
-        private static string Get2LeggedOAuthHeader(Uri uri, string method, string key, string secret)
+        internal static string Get2LeggedOAuthHeader(Uri uri, string method, string key, string secret)
         {
             string nonce = HttpClientHelper.NewNonce;
             string timestamp = HttpClientHelper.NewTimeStamp;
