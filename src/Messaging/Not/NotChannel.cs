@@ -144,7 +144,7 @@ namespace SmartMonkey.Messaging.Not
         public bool PushMessage(string channelName, string jsonMsg)
         {
             //{ "message" : "your message text here" }
-            string request = @"{ ""message"" : """ + jsonMsg + @""" }";
+            string request = @"{ ""message"" : " + JsonConvert.ToString(jsonMsg) + @" }";
             Uri url = new Uri(notificationsBaseUri + publishMessageService + GetChannelName(channelName));
             try
             {
@@ -167,7 +167,7 @@ namespace SmartMonkey.Messaging.Not
         public bool PushMessage(string[] channelNames, string jsonMsg)
         {
             //{ "message" : "your message text here" }
-            string request = @"{ ""message"" : """ + jsonMsg + @""" }";
+            string request = @"{ ""message"" : " + JsonConvert.ToString(jsonMsg) + @" }";
             Uri url = null;
             try
             {
