@@ -89,7 +89,7 @@ namespace SmartMonkey.Tests
             Assert.All(inboxes, inbox => Assert.Equal(json, Receive(inbox)));
             Thread.Sleep(500);
             Assert.All(inboxes, inbox => Assert.Empty(inbox));
-            Assert.All(users, user => receiver.Unsubscribe(user));
+            Array.ForEach(users, user => receiver.Unsubscribe(user));
         }
 
         [Fact]
