@@ -27,8 +27,7 @@ namespace SmartMonkey.Common.Security
                 
                 if (request == null)
                 {
-                    // An empty string means the URI did not produce an HTTP request; null means
-                    // some other failure was swallowed.
+                    // An empty string means the URI did not produce an HTTP request.
                     return string.Empty;
                 }
 
@@ -74,6 +73,7 @@ namespace SmartMonkey.Common.Security
             }
             catch (Exception)
             {
+                throw;
             }
 
             return null;

@@ -72,7 +72,7 @@ namespace SmartMonkey.Messaging.Not
             // loaded.
             if (properties.ContainsKey("OAuth_Provider"))
             {
-                oauthProvider = LoadOAuthProvider(properties["OAuth_Provider"], oAuthProviderDll);
+                oauthProvider = LoadOAuthProvider(properties["OAuth_Provider"], oAuthProviderDll) ?? oauthProvider;
             }
             // Init fails unless a consumer key and secret or a loadable provider class is
             // configured.
