@@ -71,10 +71,6 @@ namespace SmartMonkey.Common.Security
 
                 throw ex;
             }
-            catch (Exception)
-            {
-                throw;
-            }
 
             return null;
         }
@@ -98,8 +94,7 @@ namespace SmartMonkey.Common.Security
 
         private static HttpWebRequest CreateHttpRequest(Uri uri, string method, IOAuthProvider provider)
         {
-            HttpWebRequest request;
-            request = WebRequest.Create(uri) as HttpWebRequest;
+            HttpWebRequest request = WebRequest.Create(uri) as HttpWebRequest;
             if (request == null)
             {
                 return null;
