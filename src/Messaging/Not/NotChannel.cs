@@ -116,7 +116,7 @@ namespace SmartMonkey.Messaging.Not
                 {
                     return Get(channelName);
                 }
-                NotChannel.LogDebug(string.Format("Create channel {0} failed with exception {1}", channelName, we.ToString()));
+                LogDebug(string.Format("Create channel {0} failed with exception {1}", channelName, we.ToString()));
             }
             return null;
         }
@@ -136,7 +136,7 @@ namespace SmartMonkey.Messaging.Not
             }
             catch (WebException we)
             {
-                NotChannel.LogDebug(string.Format("Get channel {0} failed with exception {1}", channelName, we.ToString()));
+                LogDebug(string.Format("Get channel {0} failed with exception {1}", channelName, we.ToString()));
             }
             return null;
         }
@@ -154,7 +154,7 @@ namespace SmartMonkey.Messaging.Not
             }
             catch (WebException we)
             {
-                NotChannel.LogDebug(string.Format("Push message to {0} failed with exception {1}", channelName, we.ToString()));
+                LogDebug(string.Format("Push message to {0} failed with exception {1}", channelName, we.ToString()));
                 // Unlike Get and Create, push failures are rethrown to the caller.
                 throw;
             }
@@ -168,17 +168,15 @@ namespace SmartMonkey.Messaging.Not
         {
             //{ "message" : "your message text here" }
             string request = @"{ ""message"" : " + JsonConvert.ToString(jsonMsg) + @" }";
-            Uri url = null;
             try
             {
-                string queryUrl = BuildBatchPublishUrl(channelNames);
-                url = new Uri(queryUrl);
+                Uri url = new Uri(BuildBatchPublishUrl(channelNames));
                 string result = SecureHttpClient.DoHttpRequest(url, HTTP_POST, request, oauthProvider);
                 return result != null && result.ToUpper().IndexOf("OK") >= 0;
             }
             catch (WebException we)
             {
-                NotChannel.LogDebug(string.Format("Batch push message failed with exception {0}", we.ToString()));
+                LogDebug(string.Format("Batch push message failed with exception {0}", we.ToString()));
                 throw;
             }
         }
@@ -195,7 +193,7 @@ namespace SmartMonkey.Messaging.Not
             }
             catch (Exception ex)
             {
-                NotChannel.LogDebug(string.Format("Subscribe to channel {0} failed with exception {1}", channelId, ex.ToString()));
+                LogDebug(string.Format("Subscribe to channel {0} failed with exception {1}", channelId, ex.ToString()));
                 return false;
             }
         }
@@ -213,7 +211,7 @@ namespace SmartMonkey.Messaging.Not
             }
             catch (Exception ex)
             {
-                NotChannel.LogDebug(string.Format("Unsubscribe to channel {0} failed with exception {1}", channelId, ex.ToString()));
+                LogDebug(string.Format("Unsubscribe to channel {0} failed with exception {1}", channelId, ex.ToString()));
                 return false;
             }
         }
