@@ -287,7 +287,7 @@ namespace SmartMonkey.Messaging.Not
         /// </summary>
         private IOAuthProvider LoadOAuthProvider(string providerClass, string oauthProviderDll)
         {
-            IOAuthProvider oauthProvider = null;
+            IOAuthProvider provider = null;
             Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
             foreach (Assembly assembly in assemblies)
             {
@@ -302,8 +302,8 @@ namespace SmartMonkey.Messaging.Not
                         }
                         // Types that fail to construct or do not implement IOAuthProvider are
                         // skipped and the search moves on.
-                        oauthProvider = Activator.CreateInstance(type) as IOAuthProvider;
-                        if (oauthProvider != null)
+                        provider = Activator.CreateInstance(type) as IOAuthProvider;
+                        if (provider != null)
                         {
                             break;
                         }
@@ -313,7 +313,7 @@ namespace SmartMonkey.Messaging.Not
                     }
                 }
             }
-            return oauthProvider;
+            return provider;
         }
     }
 }
